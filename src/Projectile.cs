@@ -148,6 +148,11 @@ namespace Projectiles
             }
         }
 
+        private void OnDrawGizmos()
+        {
+            _data.spline.DrawGizmos(transform.position);
+        }
+
         private void OnDestroy()
         {
             // Keeps the manager from calling a destroyed projectile.
