@@ -97,8 +97,8 @@ namespace Projectiles
             var targetVector = (Vector2) (_endPosition - _startPosition).normalized;
             var kbsVector = (Vector2) (maxRawKbs - _cachedOffset).normalized;
             
-            // Dot product is not clamped, so rounding slightly past ±1 gives NaN.
-            var angle = Mathf.Acos(Vector2.Dot(targetVector, kbsVector));
+            // Clamped, as rounding can take the dot product slightly past ±1 and Acos would give NaN.
+            var angle = Mathf.Acos(Mathf.Clamp(Vector2.Dot(targetVector, kbsVector), -1, 1));
             
             Vector3 cross;
             // Exactly opposite vectors give a zero cross product, so a half turn about -Z is used
