@@ -25,9 +25,9 @@ namespace Projectiles.Tests
         {
             var spline = new KochanekBartelsSpline
             {
-                startingControlPoint = new Vector2(-3, -3),
-                points = new[] { new Vector2(0, 0), new Vector2(3, 3), new Vector2(6, 0) },
-                endingControlPoint = new Vector2(9, -3),
+                startingControlPoint = new Vector2(-2, -3),
+                points = new[] { new Vector2(1, 0), new Vector2(4, 3), new Vector2(7, 0) },
+                endingControlPoint = new Vector2(10, -3),
             };
             return new ProjectileData { spline = spline, duration = 1, progressCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)) };
         }
@@ -126,11 +126,11 @@ namespace Projectiles.Tests
             spline.bias = bias;
             spline.continuity = continuity;
 
-            AssertAt(1.5f, firstHeight, spline.CalculateKBS(0.25f));
-            AssertAt(4.5f, secondHeight, spline.CalculateKBS(0.75f));
-            AssertAt(3, 3, spline.CalculateKBS(0.5f));
-            AssertAt(6, 0, spline.CalculateKBS(1f));
-            AssertAt(6, 0, spline.CalculateKBS(1.25f));
+            AssertAt(2.5f, firstHeight, spline.CalculateKBS(0.25f));
+            AssertAt(5.5f, secondHeight, spline.CalculateKBS(0.75f));
+            AssertAt(4, 3, spline.CalculateKBS(0.5f));
+            AssertAt(7, 0, spline.CalculateKBS(1f));
+            AssertAt(7, 0, spline.CalculateKBS(1.25f));
         }
 
         [Fact]
@@ -168,13 +168,15 @@ namespace Projectiles.Tests
 
             projectile.Stop();
             AssertAt(7, 7, Frame(projectile, 0.25f));
-            projectile.Start();
+            projectile.Unpause();
             AssertAt(4, 4.75f, Frame(projectile, 0.25f));
 
             ProjectileManager.Pause();
             AssertAt(4, 4.75f, Frame(projectile, 0.25f));
             ProjectileManager.UnPause();
             AssertAt(7, 7, Frame(projectile, 0.25f));
+            projectile.Start();
+            AssertAt(4, 4.75f, Frame(projectile, 0.25f));
         }
 
         [Fact]
@@ -203,9 +205,9 @@ namespace Projectiles.Tests
             projectile.SendMessage("OnDrawGizmos");
             string[] spheres = _output.ToString().Split('\n').Where(line => line.StartsWith("Sphere at")).ToArray();
             Assert.Equal(20, spheres.Count(line => line.Contains("radius 0.1")));
-            Assert.Equal(new[] { "Sphere at (5.00, 5.00, 0.00), radius 0.25", "Sphere at (8.00, 8.00, 0.00), radius 0.25", "Sphere at (11.00, 5.00, 0.00), radius 0.25" },
+            Assert.Equal(new[] { "Sphere at (6.00, 5.00, 0.00), radius 0.25", "Sphere at (9.00, 8.00, 0.00), radius 0.25", "Sphere at (12.00, 5.00, 0.00), radius 0.25" },
                 spheres.Where(line => line.EndsWith("radius 0.25")));
-            Assert.StartsWith("Sphere at (5.00, 5.00, 0.00)", spheres[0]);
+            Assert.StartsWith("Sphere at (6.00, 5.00, 0.00)", spheres[0]);
         }
     }
 }
