@@ -128,15 +128,15 @@ namespace Projectiles.Tests
 
             AssertAt(2.5f, firstHeight, spline.CalculateKBS(0.25f));
             AssertAt(5.5f, secondHeight, spline.CalculateKBS(0.75f));
-            AssertAt(4, 3, spline.CalculateKBS(0.5f));
-            AssertAt(7, 0, spline.CalculateKBS(1f));
-            AssertAt(7, 0, spline.CalculateKBS(1.25f));
         }
 
         [Fact]
-        public void ProgressCurveReshapesTime()
+        public void KnotsBoundSegmentsAndProgressCurveReshapesTime()
         {
             ProjectileData held = Arc();
+            AssertAt(4, 3, held.spline.CalculateKBS(0.5f));
+            AssertAt(7, 0, held.spline.CalculateKBS(1f));
+            AssertAt(7, 0, held.spline.CalculateKBS(1.25f));
             held.progressCurve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 0));
 
             AssertAt(1, 1, Frame(Fire(new Vector3(1, 1, 0), new Vector3(13, 1, 0), held), 0.5f));
