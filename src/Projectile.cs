@@ -63,7 +63,7 @@ namespace Projectiles
                 
                 Vector2 scaledKBS = Vector2.Scale(kbs, _cachedScale);
 
-                Vector3 newPos = _startPosition + _rotation * (Vector3) scaledKBS;
+                Vector3 newPos = _startPosition + _rotation * scaledKBS;
                 
                 if (_data.trackDirection)
                 {
@@ -95,7 +95,7 @@ namespace Projectiles
             Vector2 maxRawKbs = _data.spline.CalculateKBS(1);
 
             var targetVector = (Vector2) (_endPosition - _startPosition).normalized;
-            var kbsVector = (Vector2) (maxRawKbs - _cachedOffset).normalized;
+            var kbsVector = (maxRawKbs - _cachedOffset).normalized;
             
             // Clamped, as rounding can take the dot product slightly past ±1 and Acos would give NaN.
             var angle = Mathf.Acos(Mathf.Clamp(Vector2.Dot(targetVector, kbsVector), -1, 1));
@@ -113,8 +113,7 @@ namespace Projectiles
                 cross = Vector3.Cross(kbsVector, targetVector).normalized;
             }
             
-            Vector3 vector = cross * Mathf.Sin(angle / 2.0f);
-            cross = new Vector3(vector.x, vector.y, vector.z);
+            cross *= Mathf.Sin(angle / 2.0f);
             
             // Axis-angle quaternion rotating the spline chord onto the target direction.
             _rotation = new Quaternion(cross.x, cross.y, cross.z, Mathf.Cos(angle / 2.0f));
