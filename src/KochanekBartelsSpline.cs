@@ -47,12 +47,12 @@ namespace Projectiles
                 // Kochanek-Bartels outgoing tangent at p1; with tension, bias and continuity all
                 // zero this is the Catmull-Rom average 0.5*(p2-p0).
                 Vector2 m1 = 0.5f * (1 - tension) * (1 + bias) * (1 + continuity) * (p1 - p0) + 0.5f * (1 - tension) * (1 - bias) * (1 - continuity) * (p2 - p1);
-                Vector2 m0 = 0.5f * (1 - tension) * (1 + bias) * (1 - continuity) * (p2 - p1) + 0.5f * (1 - tension) * (1 - bias) * (1 + continuity) * (p3 - p2);
+                Vector2 m2 = 0.5f * (1 - tension) * (1 + bias) * (1 - continuity) * (p2 - p1) + 0.5f * (1 - tension) * (1 - bias) * (1 + continuity) * (p3 - p2);
                 
                 // Float stepping by 0.1 can drift, so a segment may yield ten or eleven samples.
                 for (float dt = 0.0f; dt < 1.0f; dt += 1.0f / divisions)
                 {
-                    points.Add(GetPoint(p1, p2, m1, m0, dt));
+                    points.Add(GetPoint(p1, p2, m1, m2, dt));
                 }
             }
 
@@ -80,9 +80,9 @@ namespace Projectiles
                 Vector2 p2 = points[segment + 1];
 
                 Vector2 m1 = 0.5f * (1 - tension) * (1 + bias) * (1 + continuity) * (p1 - p0) + 0.5f * (1 - tension) * (1 - bias) * (1 - continuity) * (p2 - p1);
-                Vector2 m0 = 0.5f * (1 - tension) * (1 + bias) * (1 - continuity) * (p2 - p1) + 0.5f * (1 - tension) * (1 - bias) * (1 + continuity) * (p3 - p2);
+                Vector2 m2 = 0.5f * (1 - tension) * (1 + bias) * (1 - continuity) * (p2 - p1) + 0.5f * (1 - tension) * (1 - bias) * (1 + continuity) * (p3 - p2);
 
-                return GetPoint(p1, p2, m1, m0, (percent - (segment * segmentLength)) / segmentLength);   
+                return GetPoint(p1, p2, m1, m2, (percent - (segment * segmentLength)) / segmentLength);   
             }
             
             return points[points.Length - 1];
@@ -95,7 +95,7 @@ namespace Projectiles
         {
             float t2 = t * t;
             float t3 = t2 * t;
-            return (origin) * (2 * t3 - 3 * t2 + 1 ) + (target) * (-2 * t3 + 3 * t2) + tan0 * (t3 - 2 * t2 + t) + tan1 * (t3 - t2);
+            return origin * (2 * t3 - 3 * t2 + 1) + target * (-2 * t3 + 3 * t2) + tan0 * (t3 - 2 * t2 + t) + tan1 * (t3 - t2);
         }
         
         
